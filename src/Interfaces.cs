@@ -145,6 +145,10 @@ namespace UnityEngine.Cloud.Analytics
 		IWWWRequestCreator GetIWWWRequestCreator ();
 	}
 
+	internal interface IWWW
+	{
+	}
+
 	internal interface IRest
 	{
 		void Execute (RestParams restParams);

@@ -53,6 +53,46 @@ namespace UnityEngine.Cloud.Analytics
 		}
 	}
 
+	internal class RestParams
+	{
+		public string url { get; set; }
+		public RestVerb verb { get; set; }
+		public byte[] body { get; set; }
+		public Dictionary<string, string> headers { get; set; }
+		public Action<RestResponse> callback { get; set; }
+	}
+
+	internal class Rest : IRest
+	{
+		IWWWCreator m_WWWCreator;
+		IWWWRequestCreator m_WWWRequestCreator;
+
+		public Rest (IWWWCreator wwwCreator, IWWWRequestCreator wwwRequestCreator)
+		{
+			m_WWWCreator = wwwCreator;
+			m_WWWRequestCreator = wwwRequestCreator;
+		}
+
+		public void Execute (RestParams restParams)
+		{
+			byte[] body = restParams.verb == RestVerb.Post ? restParams.body : null;
+			m_WWWCreator.Create (m_WWWRequestCreator, restParams.url, body, restParams.headers, wwwResponse => {
+				var response = new RestResponse () { error = wwwResponse.error, body = wwwResponse.body, headers = wwwResponse.headers };
+				// A failed request has no headers; its error then starts with the status, as in "404 Not Found".
+				response.statusCode = StatusCode (response.GetHeaderValue ("STATUS") ?? response.error);
+				restParams.callback (response);
+			});
+		}
+
+		static int StatusCode (string statusLine)
+		{
+			int code = 0;
+			if (statusLine != null)
+				Array.Find (statusLine.Split (' '), part => part.Length == 3 && int.TryParse (part, out code));
+			return code;
+		}
+	}
+
 	internal class RestProvider : IRestProvider
 	{
 		public IRest Provide (IWWWRequestCreator wwwRequestCreator)
