@@ -86,10 +86,12 @@ namespace UnityEngine.Cloud.Analytics
 
 		static int StatusCode (string statusLine)
 		{
-			int code = 0;
-			if (statusLine != null)
-				Array.Find (statusLine.Split (' '), part => part.Length == 3 && int.TryParse (part, out code));
-			return code;
+			foreach (string part in (statusLine ?? "").Split (' ')) {
+				int code;
+				if (part.Length == 3 && int.TryParse (part, out code))
+					return code;
+			}
+			return 0;
 		}
 	}
 
