@@ -75,7 +75,7 @@ namespace UnityEngine.Cloud.Analytics
                     // dropped.
                     if (null != param.Value && param.Key != "type")
                     {
-                        urlParams.AppendFormat("{0}{1}={2}", ((firstParam) ? "?" : "&"), Uri.EscapeUriString(param.Key), Uri.EscapeUriString(param.Value.ToString()));
+                        urlParams.AppendFormat("{0}{1}={2}", ((firstParam) ? "?" : "&"), Uri.EscapeDataString(param.Key), Uri.EscapeDataString(param.Value.ToString()));
                         firstParam = false;
                     }
                 }

@@ -112,6 +112,7 @@ namespace UnityEngine.Cloud.Analytics
 		MonoBehaviour m_CoroutineHost = null;
 		IEnumerator m_Coroutine = null;
 		CoroutineState m_State = CoroutineState.Stopped;
+		int m_Generation = 0;
 
 		public CoroutineHandler (IEnumerator c, MonoBehaviour coroutineHost)
 		{
@@ -128,7 +129,7 @@ namespace UnityEngine.Cloud.Analytics
 			Logger.Log (LogType.Log, "<<<< Handler Start >>>>");
 			if (m_State == CoroutineState.Stopped) {
 				m_State = CoroutineState.Running;
-				m_CoroutineHost.StartCoroutine (CallWrapper ());
+				m_CoroutineHost.StartCoroutine (CallWrapper (++m_Generation));
 			} else {
 				m_State = CoroutineState.Running;
 			}
@@ -161,11 +162,11 @@ namespace UnityEngine.Cloud.Analytics
 		/// Waits one frame before the first step; while paused it yields every frame without
 		/// advancing the inner enumerator, and it stops itself once the inner one ends or is null.
 		/// </summary>
-		IEnumerator CallWrapper ()
+		IEnumerator CallWrapper (int generation)
 		{			
 			yield return null;
 			IEnumerator coroutine = m_Coroutine;
-			while (m_State != CoroutineState.Stopped) {
+			while (m_State != CoroutineState.Stopped && generation == m_Generation) {
 				if (m_State == CoroutineState.Paused) {
 					yield return null;
 				} else if (coroutine != null && coroutine.MoveNext ()) {

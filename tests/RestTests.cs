@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Xunit;
@@ -25,6 +27,28 @@ namespace UnityEngine.Cloud.Analytics
 				RestResponse refused = Execute (rest, url + "/events", RestVerb.Get, "{}");
 				Assert.Equal (404, refused.statusCode);
 				Assert.Equal ("404 Not Found", refused.error);
+			}
+		}
+
+		[Fact]
+		public void HandlerStoppedAndStartedInOneFrameStepsOncePerFrame ()
+		{
+			int steps = 0;
+			var handler = new CoroutineHandler (Steps (() => steps++), CoroutineManager.coroutineHost);
+			handler.Start ();
+			Engine.RunFrame (1f);
+			handler.Stop ();
+			handler.Start ();
+			Engine.RunFrame (1f);
+			handler.Stop ();
+			Assert.Equal (2, steps);
+		}
+
+		static IEnumerator Steps (Action step)
+		{
+			while (true) {
+				step ();
+				yield return null;
 			}
 		}
 

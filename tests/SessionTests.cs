@@ -30,6 +30,7 @@ namespace UnityEngine.Cloud.Analytics
 				Assert.Equal (new[] { "appStart", "deviceInfo", "userInfo", "userInfo", "userInfo", "transaction", "custom" }, Service.Types (batch));
 				List<JsonElement> events = Service.Events (new[] { batch });
 				Assert.Equal ("player", events [2].GetProperty ("custom_userid").GetString ());
+				Assert.EndsWith ("&custom_userid=a%26b%3Dc%3F", new UserInfoEvent ("custom_userid", "a&b=c?").GetUrlParams ());
 				Assert.Equal (1990, events [4].GetProperty ("birth_year").GetInt32 ());
 				Assert.Equal ("data", events [5].GetProperty ("receipt").GetProperty ("data").GetString ());
 				Assert.Equal (2, events [6].GetProperty ("custom_params").GetProperty ("level").GetInt32 ());
