@@ -39,8 +39,8 @@ namespace UnityEngine.Cloud.Analytics
             m_Parameters = new Dictionary<string, object>();
             // Subclasses read "type" and "ts" from the same map, and AppendParameter with either
             // key replaces them.
-            m_Parameters["type"] = GetEventName();
-            m_Parameters["ts"] = EventTimeStamp.UnixMilliseconds;
+            m_Parameters[EventParameterKeys.EventType] = GetEventName();
+            m_Parameters[EventParameterKeys.TimeStamp] = EventTimeStamp.UnixMilliseconds;
         }
 
         protected void AppendParameter(string key, object value)
@@ -73,7 +73,7 @@ namespace UnityEngine.Cloud.Analytics
                 {
                     // "type" is skipped because the name already leads the string; null values are
                     // dropped.
-                    if (null != param.Value && param.Key != "type")
+                    if (null != param.Value && param.Key != EventParameterKeys.EventType)
                     {
                         urlParams.AppendFormat("{0}{1}={2}", ((firstParam) ? "?" : "&"), Uri.EscapeDataString(param.Key), Uri.EscapeDataString(param.Value.ToString()));
                         firstParam = false;
