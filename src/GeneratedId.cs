@@ -5,17 +5,16 @@ namespace UnityEngine.Cloud.Analytics
 
     internal class GeneratedId
     {
-        GeneratedId(long sessionId)
+        GeneratedId(long id)
         {
-            Id = sessionId;
+            Id = id;
         }
 
         public long Id { get; private set; }
 
         public static GeneratedId Generate()
         {
-            var sessionId = GetLongRandom();
-            return new GeneratedId(sessionId);
+            return new GeneratedId(GetLongRandom());
         }
 
         /// <summary>
