@@ -315,6 +315,6 @@ namespace UnityEngine.Cloud.Analytics
 	internal interface IWWWCreator
 	{
 		IWWW Create (IWWWRequestCreator wwwRequestCreator, string url, byte[] body,
-		             Dictionary<string, string> headers, Action<WWWResponse> resultCalback);
+		             Dictionary<string, string> headers, Action<WWWResponse> resultCallback);
 	}
 }

@@ -61,9 +61,9 @@ namespace UnityEngine.Cloud.Analytics
 	internal class WWWCreator : IWWWCreator
 	{
 		public IWWW Create (IWWWRequestCreator wwwRequestCreator, string url, byte[] body,
-		                             Dictionary<string, string> headers, Action<WWWResponse> resultCalback)
+		                             Dictionary<string, string> headers, Action<WWWResponse> resultCallback)
 		{
-			return new WWWWrapper (wwwRequestCreator, url, body, headers, resultCalback);
+			return new WWWWrapper (wwwRequestCreator, url, body, headers, resultCallback);
 		}
 	}
 
@@ -74,9 +74,9 @@ namespace UnityEngine.Cloud.Analytics
 	internal class WWWWrapper : IWWW
 	{
 		public WWWWrapper (IWWWRequestCreator wwwRequestCreator, string url, byte[] body,
-		    Dictionary<string, string> headers, Action<WWWResponse> resultCalback)
+		    Dictionary<string, string> headers, Action<WWWResponse> resultCallback)
 		{
-			CoroutineManager.StartCoroutine (Do (wwwRequestCreator, url, body, headers, resultCalback));
+			CoroutineManager.StartCoroutine (Do (wwwRequestCreator, url, body, headers, resultCallback));
 		}
 
 		IEnumerator Do (IWWWRequestCreator wwwRequestCreator, string url, byte[] body,
